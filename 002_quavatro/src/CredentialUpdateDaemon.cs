@@ -161,7 +161,6 @@ namespace quavatro {
 					sTestVar = System.String.Format("CredentialUpdateDaemon::RotateCredential() {0} dwVA2Local.", m_accountName);
 					quavatro.LogDebugInfo(sTestVar);
 				}
-					action = 4;
 			}
 
 			switch ( action )
@@ -578,7 +577,7 @@ namespace quavatro {
 			{
 				throw new QuavaTroException(QuavaTroException.ExceptionLevel.EX_FATAL,
 					"Cannot open the following registry key: \n" +
-					@"\SYSTEM\CurrentControlSet\Services\RepliStorControl\Parameters\Exchange Virtual Server" + "\n" +
+					@"\SYSTEM\CurrentControlSet\Control\ComputerName\ComputerName\ComputerName" + "\n" +
 					"Please review your installation described in the Exchange 2003 Module 2.0 installation guide.");
 			}
 			m_accountName = regValue.ToString();
