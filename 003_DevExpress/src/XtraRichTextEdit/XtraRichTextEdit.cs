@@ -8,8 +8,6 @@ using System.Drawing.Design;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using DevExpress.Utils;
-using DevExpress.Utils.Drawing.Helpers;
 using DevExpress.XtraRichTextEdit;
 using DevExpress.XtraRichTextEdit.Internal;
 using DevExpress.XtraRichTextEdit.Drawing;

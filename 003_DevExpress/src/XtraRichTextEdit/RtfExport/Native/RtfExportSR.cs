@@ -1,6 +1,5 @@
 using System.Resources;
 using DevExpress.XtraRichTextEdit;
-using DevExpress.Utils.Paint;
 using System.Drawing.Imaging;
 namespace DevExpress.XtraRichTextEdit.RtfExport.Native {
 	#region RtfExportSR
