@@ -138,14 +138,21 @@ namespace Security.Tests {
 				graphics.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, bitmap.Size);
 			return bitmap;
 		}
+		/// <summary>
+		/// Shows a new XtraRichTextEdit in form; the tests insert into its document from then on.
+		/// </summary>
+		XtraRichTextEdit Show(Form form) {
+			XtraRichTextEdit edit = new XtraRichTextEdit();
+			form.Controls.Add(edit);
+			form.Show();
+			document = edit.DocumentManager;
+			importer = new RtfImporter(document);
+			return edit;
+		}
 		[Fact]
 		public void TheControlPaintsItsDocumentAndLaysItOutAfreshOnResize() {
-			using (Form form = new Form())
-			using (XtraRichTextEdit edit = new XtraRichTextEdit()) {
-				form.Controls.Add(edit);
-				form.Show();
-				document = edit.DocumentManager;
-				importer = new RtfImporter(document);
+			using (Form form = new Form()) {
+				XtraRichTextEdit edit = Show(form);
 				importer.InsertText("Bold red");
 				importer.InsertParagraph();
 				importer.InsertParagraph();
@@ -164,6 +171,21 @@ namespace Security.Tests {
 				using (Graphics graphics = edit.CreateGraphics())
 					Assert.Equal(Units.PixelsToDocuments(60, graphics.DpiX), columns[0].Bounds.Width);
 				Assert.True(columns[0].Rows.Count > 3);
+			}
+		}
+		[Fact]
+		public void TheStrikeoutCrossesTheLettersOnTheBaselineTheyAreDrawnOn() {
+			using (Form form = new Form()) {
+				XtraRichTextEdit edit = Show(form);
+				importer.InsertText("cancelled");
+				Modify(new RangeFontModifier(new Font("Times New Roman", 36, FontStyle.Strikeout)), 0);
+				Modify(new RangeStrikeoutColorModifier(Color.Red), 0);
+				edit.Size = new Size(300, 100);
+				Bitmap bitmap = Screenshot(edit);
+				Func<Func<Color, bool>, int[]> rows = match => Enumerable.Range(0, bitmap.Height).Where(y => HasPixels(bitmap, new Rectangle(0, y, 150, 1), match)).ToArray();
+				int[] letters = rows(c => c.R < 80 && c.G < 80 && c.B < 80), line = rows(IsRed);
+				Assert.NotEmpty(line);
+				Assert.All(line, y => Assert.InRange(y, letters.Min() + 1, letters.Max() - 1));
 			}
 		}
 	}

@@ -88,7 +88,7 @@ namespace DevExpress.XtraRichTextEdit.Drawing {
 			using (GraphicsPath path = new GraphicsPath()) {
 				FontFamily family = font.FontFamily;
 				float size = font.SizeInPoints * 300f / 72f;
-				float baseline = rect.Y + size * family.GetCellAscent(font.Style) / family.GetEmHeight(font.Style);
+				float baseline = rect.Y + PrintParagraphFormatter.GetBaseline(font);
 				path.AddString(text, family, (int)(font.Style & (FontStyle.Bold | FontStyle.Italic)), size, rect.Location, PrintParagraphFormatter.TextFormat);
 				using (Brush brush = new SolidBrush(foreColor))
 					graphics.FillPath(brush, path);

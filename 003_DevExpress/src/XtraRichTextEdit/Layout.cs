@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Text.RegularExpressions;
 using System.Threading;
 using DevExpress.XtraRichTextEdit.Utils;
@@ -160,15 +161,25 @@ namespace DevExpress.XtraRichTextEdit {
 		void AddWords(TextRange range, string text) {
 			GraphicsUnit pageUnit = graphics.PageUnit;
 			using (Font font = range.CreateFont(1f)) {
-				FontFamily family = font.FontFamily;
 				float height = font.GetHeight(graphics);
-				int ascent = (int)(height * family.GetCellAscent(font.Style) / family.GetLineSpacing(font.Style));
+				int ascent = (int)GetBaseline(font);
 				if (range.Script != CharacterFormattingScript.Normal)
 					ascent += (int)(height / 3) * (range.Script == CharacterFormattingScript.Superscript ? 1 : -1);
 				graphics.PageUnit = GraphicsUnit.Pixel;
 				foreach (Match word in Regex.Matches(text, @"\s*\S+\s*|\s+|^$"))
 					AddBox(range, word.Value, Units.PixelsToDocuments((int)Math.Ceiling(graphics.MeasureString(word.Value, font, PointF.Empty, TextFormat).Width), graphics.DpiX), (int)Math.Ceiling(height), ascent);
 				graphics.PageUnit = pageUnit;
+			}
+		}
+		/// <summary>
+		/// The distance, in document units, from where a string in font is drawn down to the baseline
+		/// that GDI+ draws its glyphs on: the foot of a flat-based capital, as not every GDI+ draws
+		/// them on the baseline that the family's cell ascent gives.
+		/// </summary>
+		internal static float GetBaseline(Font font) {
+			using (GraphicsPath path = new GraphicsPath()) {
+				path.AddString("H", font.FontFamily, (int)(font.Style & (FontStyle.Bold | FontStyle.Italic)), font.SizeInPoints * 300f / 72f, PointF.Empty, TextFormat);
+				return path.GetBounds().Bottom;
 			}
 		}
 		void AddBox(Range range, string text, int width, int height, int ascent) {
