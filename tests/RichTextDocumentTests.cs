@@ -88,8 +88,10 @@ namespace Security.Tests {
 			Assert.Equal(Color.Blue, Modify(new RangeUnderlineColorModifier(Color.Blue), 0).UnderlineColor);
 			Assert.Equal(CharacterFormattingScript.Subscript, Modify(new RangeScriptModifier(CharacterFormattingScript.Subscript), 0).Script);
 			Assert.Equal(3, Modify(new RangeCharacterStyleModifier(3), 0).StyleIndex);
-			new RangeCharacterStyleModifier(4).ModifyParagraph(document, (ParagraphRange)PieceTable.Ranges[1], 1);
-			Assert.Equal(4, PieceTable.Ranges[1].StyleIndex);
+			ParagraphRange mark = (ParagraphRange)PieceTable.Ranges[1];
+			new RangeCharacterStyleModifier(4).ModifyParagraph(document, mark, 1);
+			Assert.Equal(4, mark.CharacterStyleIndex);
+			Assert.Equal(0, mark.StyleIndex);
 			Assert.Equal(items + 8, document.History.Items.Count);
 			Assert.Throws<InvalidOperationException>(() => new RangeFontBoldModifier(true).ModifyParagraph(document, (ParagraphRange)PieceTable.Ranges[1], 1));
 		}

@@ -121,6 +121,10 @@ namespace DevExpress.XtraRichTextEdit {
 		}
 	}
 	public class ParagraphRange : Range {
+		/// <summary>
+		/// The character style of the paragraph's mark; StyleIndex is the paragraph's style.
+		/// </summary>
+		public int CharacterStyleIndex { get; set; }
 	}
 	public class InlinePictureRange : Range {
 		public Image Image { get; set; }

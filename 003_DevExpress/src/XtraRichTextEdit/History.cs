@@ -125,12 +125,15 @@ namespace DevExpress.XtraRichTextEdit {
 	}
 	#endregion
 	#region Style items
-	public class ChangeParagraphStyleHistoryItem : HistoryItem {
+	/// <summary>
+	/// Changes the character style of the paragraph mark at PieceTableIndex.
+	/// </summary>
+	public class ParagraphRangeChangeCharacterStyleHistoryItem : HistoryItem {
 		public int PieceTableIndex { get; set; }
 		public int NewStyleIndex { get; set; }
 		public int OldStyleIndex { get; set; }
 		public override void Redo(DocumentManager documentManager) {
-			documentManager.PieceTable.Ranges[PieceTableIndex].StyleIndex = NewStyleIndex;
+			((ParagraphRange)documentManager.PieceTable.Ranges[PieceTableIndex]).CharacterStyleIndex = NewStyleIndex;
 		}
 	}
 	/// <summary>

@@ -256,6 +256,7 @@ namespace DevExpress.XtraRichTextEdit.Internal {
 			pendingChanges = DocumentChangeConsequences.None;
 			lock (syncRoot) {
 				Size size = documentFormatter.ColumnsController.Size;
+				documentFormatter.Dispose();
 				documentFormatter = new DocumentFormatter(documentManager);
 				documentFormatter.ColumnsController.Size = size;
 				while (documentFormatter.FormatNextRow() != FormattingProcess.Finish) {
@@ -269,6 +270,7 @@ namespace DevExpress.XtraRichTextEdit.Internal {
 			Monitor.Exit(syncRoot);
 		}
 		public void Dispose() {
+			documentFormatter.Dispose();
 			documentFormatter = null;
 		}
 	}

@@ -41,13 +41,14 @@ namespace DevExpress.XtraRichTextEdit {
 			item.Redo(documentManager);
 		}
 		/// <summary>
-		/// Applies the same style index to a paragraph, keeping its previous style for undo.
+		/// Applies the same character style to the paragraph's mark, keeping its previous one for
+		/// undo; the paragraph's own style stays.
 		/// </summary>
 		public override void ModifyParagraph(DocumentManager documentManager, ParagraphRange paragraph, int rangeIndex) {
-			ChangeParagraphStyleHistoryItem item = new ChangeParagraphStyleHistoryItem();
+			ParagraphRangeChangeCharacterStyleHistoryItem item = new ParagraphRangeChangeCharacterStyleHistoryItem();
 			item.PieceTableIndex = rangeIndex;
 			item.NewStyleIndex = styleIndex;
-			item.OldStyleIndex = paragraph.StyleIndex;
+			item.OldStyleIndex = paragraph.CharacterStyleIndex;
 			documentManager.History.Add(item);
 			item.Redo(documentManager);
 		}

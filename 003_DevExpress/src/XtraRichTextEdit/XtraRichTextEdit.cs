@@ -75,6 +75,7 @@ namespace DevExpress.XtraRichTextEdit {
 				graphics.PageUnit = oldGraphicsPageUnit;
 				graphics.ResetTransform();
 			}
+			base.OnPaint(e);
 		}
 		#endregion
 		protected internal virtual void DrawDocument(Graphics gr, Rectangle bounds) {
@@ -135,7 +136,7 @@ namespace DevExpress.XtraRichTextEdit {
 	/// Moves through a state cycle for each paragraph: begin, format rows, end, then the next
 	/// paragraph or Final.
 	/// </summary>
-	public class DocumentFormatter {
+	public class DocumentFormatter : IDisposable {
 		DocumentManager documentManager;
 		RowsController rowsController;
 		TestColumnsController columnsController;
@@ -165,6 +166,12 @@ namespace DevExpress.XtraRichTextEdit {
 		public ParagraphFormatter ParagraphFormatter { get { return paragraphFormatter; } }
 		public int ParagraphIndex { get { return paragraphIndex; } set { paragraphIndex = value; } }
 		public TestColumnsController ColumnsController { get { return columnsController; } }
+		/// <summary>
+		/// Releases the screen device context the measurement used.
+		/// </summary>
+		public void Dispose() {
+			graphics.Dispose();
+		}
 		/// <summary>
 		/// The empty loop body is intended; the condition does the work. One call formats one row
 		/// or closes one paragraph, and it returns Finish only once the state is Final.

@@ -22,11 +22,15 @@ namespace DevExpress.XtraEditors.Drawing {
 			gr.PageUnit = GraphicsUnit.Document;
 			Matrix old_transform = gr.Transform;
 			gr.ResetTransform();
-			DevExpress.XtraEditors.Controls.Rtf.RtfViewer viewer = vi.GetViewer();
-			using(GraphicsBoxExporter exporter = new GraphicsBoxExporter(viewer.DocumentManager, gr, vi.GetDocumentRectangle(gr), 1f))
-				viewer.Printer.Export2(gr, exporter, vi.GetDocumentSize(gr).ToSize());
-			gr.PageUnit = old_page_unit;
-			gr.Transform = old_transform;
+			try {
+				DevExpress.XtraEditors.Controls.Rtf.RtfViewer viewer = vi.GetViewer();
+				using(GraphicsBoxExporter exporter = new GraphicsBoxExporter(viewer.DocumentManager, gr, vi.GetDocumentRectangle(gr), 1f))
+					viewer.Printer.Export2(gr, exporter, vi.GetDocumentSize(gr).ToSize());
+			} finally {
+				gr.PageUnit = old_page_unit;
+				gr.Transform = old_transform;
+				old_transform.Dispose();
+			}
 		}
 	}
 }
