@@ -18,13 +18,15 @@ namespace Security.Tests {
 		public EventLogSourceToolTests() {
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + folder);
 		}
-		void Run(params string[] args) {
+		int Run(params string[] args) {
 			string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EventLogSourceTool.exe");
 			ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
 			info.UseShellExecute = false;
 			info.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + folder;
-			using (Process process = Process.Start(info))
+			using (Process process = Process.Start(info)) {
 				process.WaitForExit();
+				return process.ExitCode;
+			}
 		}
 		EventLogEntry[] Entries() {
 			return new EventLog("Application").Entries.Cast<EventLogEntry>().Where(e => e.Source == Source).ToArray();
@@ -54,10 +56,11 @@ namespace Security.Tests {
 			Assert.Equal("other", entries[1].Message);
 		}
 		[Fact]
-		public void ANonNumericIdOrAMissingMessageWritesNothing() {
-			Run(Source, "-Create");
-			Run(Source, "-Info", "seven", "some text");
-			Run(Source, "-Error", "9");
+		public void ANonNumericIdOrAMissingMessageWritesNothingAndFails() {
+			Assert.Equal(0, Run(Source, "-Create"));
+			Assert.Equal(1, Run(Source, "-Info", "seven", "some text"));
+			Assert.Equal(1, Run(Source, "-Error", "9"));
+			Assert.Equal(1, Run(Source));
 			Assert.Empty(Entries());
 		}
 	}

@@ -12,7 +12,7 @@ namespace E2KAdmin
 				int myevent = 0;
 				if (args.Length >= 3)
 				{
-					// A non-numeric third argument throws here, and the catch below swallows it,
+					// A non-numeric third argument throws here, and the catch below reports it,
 					// so no command runs.
 					myevent = int.Parse(args[2]);
 				}
@@ -34,8 +34,8 @@ namespace E2KAdmin
 				}
 				if (args[1].Equals("-Info"))
 				{
-					// Arguments are source, command, event number, message; fewer than four throws
-					// and nothing is written.
+					// Arguments are source, command, event number, message; fewer than four throws,
+					// nothing is written and the catch below reports it.
 					EventLog.WriteEntry(args[0],args[3],EventLogEntryType.Information,myevent);
 				}
 				if (args[1].Equals("-Error"))
@@ -43,8 +43,10 @@ namespace E2KAdmin
 					EventLog.WriteEntry(args[0],args[3],EventLogEntryType.Error,myevent);
 				}
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				Console.Error.WriteLine(e.Message);
+				Environment.ExitCode = 1;
 			}
 		}
 	}
