@@ -547,6 +547,7 @@ namespace quavatro {
 			regValue = devKey.GetValue( VAAccountVal );
 			if ( regValue == null )
 			{
+				devKey.Close();
 				throw new QuavaTroException(QuavaTroException.ExceptionLevel.EX_FATAL,
 					"Cannot open the following registry key: \n" +
 					@"\SYSTEM\CurrentControlSet\Services\RepliStorControl\Parameters\Exchange Virtual Server" + "\n" +
@@ -558,6 +559,7 @@ namespace quavatro {
 			regValue = devKey.GetValue( VAAccountDomainVal );
 			if ( regValue == null )
 			{
+				devKey.Close();
 				throw new QuavaTroException(QuavaTroException.ExceptionLevel.EX_FATAL,
 					"Cannot open the following registry key: \n" +
 					@"\SYSTEM\CurrentControlSet\Services\RepliStorControl\Parameters\Exchange Virtual Server Domain" + "\n" +
@@ -575,6 +577,7 @@ namespace quavatro {
 			regValue = devKey.GetValue( NodeNameValue );
 			if ( regValue == null )
 			{
+				devKey.Close();
 				throw new QuavaTroException(QuavaTroException.ExceptionLevel.EX_FATAL,
 					"Cannot open the following registry key: \n" +
 					@"\SYSTEM\CurrentControlSet\Control\ComputerName\ComputerName\ComputerName" + "\n" +
