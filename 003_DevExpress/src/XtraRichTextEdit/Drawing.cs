@@ -13,10 +13,16 @@ namespace DevExpress.XtraRichTextEdit {
 	/// <summary>
 	/// Lays the document out in columns of ColumnSize, in document units, and exports the result.
 	/// </summary>
-	public class DocumentPrinter {
+	public class DocumentPrinter : IDisposable {
 		BackgroundFormatter formatter;
 		public DocumentPrinter(DocumentManager documentManager) {
 			formatter = new BackgroundFormatter(documentManager);
+		}
+		/// <summary>
+		/// Releases the layout and its screen Graphics.
+		/// </summary>
+		public void Dispose() {
+			formatter.Dispose();
 		}
 		public Size ColumnSize {
 			get { return formatter.DocumentFormatter.ColumnsController.Size; }

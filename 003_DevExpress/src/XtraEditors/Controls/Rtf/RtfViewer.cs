@@ -36,6 +36,7 @@ namespace DevExpress.XtraEditors.Controls.Rtf {
 		public void Clear() {
 			this.isReady = false;
 			this.doc.Clear();
+			this.printer.Dispose();
 			CreateSubsidiaryElements();
 		}
 		public object EditValue {
