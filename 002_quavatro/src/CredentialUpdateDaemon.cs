@@ -487,7 +487,6 @@ namespace quavatro {
 		public void Initialize(CredentialType type)
 		{
 			m_type = type;
-			double dwInterval;
 			RegistryKey devKey;
 			Object regValue;
 
@@ -597,9 +596,7 @@ namespace quavatro {
 				UpdateCredentialProc();
 			}
 
-			// 1000 * 60 * 15 = 900000 ms, which is the same value as FifteenMinutesMs.
-			dwInterval = 1000 * 60 * 15; // 15 minutes
-			m_credentialTimer = new System.Timers.Timer( (double)dwInterval );
+			m_credentialTimer = new System.Timers.Timer( FifteenMinutesMs ); // 15 minutes
 			// BeginInit and EndInit group the property settings, so the handler is attached and
 			// AutoReset is set before the timer is fully set up.
 			m_credentialTimer.BeginInit();
