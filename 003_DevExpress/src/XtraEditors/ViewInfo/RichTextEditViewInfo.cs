@@ -27,9 +27,7 @@ namespace DevExpress.XtraEditors.ViewInfo {
 		}
 		public Rectangle DocumentRect {
 			get {
-				Rectangle rect;
-				Rectangle clientRect = ClientRect;
-				rect = new Rectangle(clientRect.Location, ClientRect.Size);
+				Rectangle rect = ClientRect;
 				// Shrinks the client area on each side by the indents. For example, 100×50 with
 				// indents of 4 and 0 gives 92×50.
 				rect.Inflate(-Item.HorizontalIndent, -Item.VerticalIndent);
@@ -42,12 +40,12 @@ namespace DevExpress.XtraEditors.ViewInfo {
 		}
 		internal SizeF GetDocumentSize(Graphics g) {
 			Rectangle rect = DocumentRect;
-			return new SizeF((float)Units.PixelsToDocuments(rect.Width, g.DpiX), (float)Units.PixelsToDocuments(rect.Height, g.DpiY));
+			return new SizeF(Units.PixelsToDocuments(rect.Width, g.DpiX), Units.PixelsToDocuments(rect.Height, g.DpiY));
 		}
 		internal RectangleF GetDocumentRectangle(Graphics g) {
 			Rectangle rect = DocumentRect;
 			SizeF size = GetDocumentSize(g);
-			return new RectangleF((float)Units.PixelsToDocuments(rect.X, g.DpiX), (float)Units.PixelsToDocuments(rect.Y, g.DpiY), size.Width, size.Height);
+			return new RectangleF(Units.PixelsToDocuments(rect.X, g.DpiX), Units.PixelsToDocuments(rect.Y, g.DpiY), size.Width, size.Height);
 		}
 		public new RepositoryItemRichTextEdit Item { get { return base.Item as RepositoryItemRichTextEdit; } }
 		protected override void OnEditValueChanged() {
@@ -59,10 +57,9 @@ namespace DevExpress.XtraEditors.ViewInfo {
 			if (Item.CustomHeight >= 0) return Item.CustomHeight;
 			// Subtracts both horizontal indents plus a 1 px border from the width, then adds both
 			// vertical indents plus 1 back onto the measured height.
-			int result = Viewer.GetEditorHeight(cache.Graphics,
+			return Viewer.GetEditorHeight(cache.Graphics,
 				width - Item.HorizontalIndent * 2 - 1, Item.MaxHeight, 1f)
 				+ Item.VerticalIndent * 2 + 1;
-			return result;
 		}
 
 		public int CalcHeight(int width) {
